@@ -83,10 +83,9 @@ namespace LEDEngine
                     message = LED_Yangbang.GetErrorMessage(errorno);
                     return false;
                 }
-                // The area index must match the order in which areas were added. It only advances
-                // at the bottom of the loop, so an element skipped by continue or by an unknown
-                // type reuses the same index for the next one.
-                int areano = 0;
+                // The area index must match the order in which areas were added. It advances as
+                // each area is added, so an element of an unknown type, which adds none, takes none.
+                int areano = -1;
                 // Collects every temp file written here. They are deleted only on the normal path
                 // after sending; an early return or an exception leaves them on disk.
                 List<string> contentpaths = new List<string>();//需要删除的文件
@@ -180,6 +179,7 @@ namespace LEDEngine
                             message = LED_Yangbang.GetErrorMessage(errorno);
                             return false;
                         }
+                        areano++;
                         //添加bmp节目区域的txt文本
                         errorno = LED_Yangbang.AddScreenProgramAreaBmpTextFile(_ScreenNo, _ProgramNo, areano, contentextpath,
                              swichLine, 0,
@@ -233,6 +233,7 @@ namespace LEDEngine
                             message = LED_Yangbang.GetErrorMessage(errorno);
                             return false;
                         }
+                        areano++;
                         //添加时间区域文件
                         errorno = LED_Yangbang.AddScreenProgramTimeAreaFile(_ScreenNo, _ProgramNo, areano, "", font_name, 0, 1, font_size, bold ? 1 : 0, italic ? 1 : 0,
                             underline ? 1 : 0, 0, forecolor,
@@ -256,6 +257,7 @@ namespace LEDEngine
                             message = LED_Yangbang.GetErrorMessage(errorno);
                             return false;
                         }
+                        areano++;
 
                         //单个片源类型
                         if (e.Items.Count < 1) continue;
@@ -276,8 +278,7 @@ namespace LEDEngine
                                 BmpFilePath = fileContent.SaveAsPath();//保存文件
                             }
                         }
-                        // If no upload matches, or the save produced no file, the area stays empty
-                        // and areano does not advance.
+                        // If no upload matches, or the save produced no file, the area stays empty.
                         if (string.IsNullOrEmpty(BmpFilePath) || !File.Exists(BmpFilePath))
                         {
                             continue;//文件不存在时，跳过添加节目内容
@@ -294,7 +295,6 @@ namespace LEDEngine
                             return false;
                         }
                     }
-                    areano++;
                 }
                 #endregion
                 //在开机屏下载节目

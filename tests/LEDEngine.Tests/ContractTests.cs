@@ -88,6 +88,23 @@ namespace LEDEngine.Tests
         }
 
         [Fact]
+        public void AddProgram_PictureWithoutUpload_LeavesItsAreaEmpty()
+        {
+            Assert.True(AddProgram("<element type='ledpicture' left='0' top='0' width='32' height='16'><item src='missing.bmp'/></element>"
+                + "<element type='singletext' left='32' top='0' width='96' height='16' content='Next'/>"), message);
+            var status = Status();
+            Assert.Contains("[Area0]\nkind=text\nx=0\ny=0\nwidth=32\nheight=16\ncontent=none\n", status);
+            Assert.Matches(@"\[Area1\]\nkind=text\nx=32\ny=0\nwidth=96\nheight=16\n[^\[]*line1=Next\n", status);
+        }
+
+        [Fact]
+        public void AddProgram_UnknownElementType_TakesNoArea()
+        {
+            Assert.True(AddProgram("<element type='clock'/><element type='singletext' left='32' top='16' width='96' height='16' content='After'/>"), message);
+            Assert.Matches(@"\[Area0\]\nkind=text\nx=32\ny=16\nwidth=96\nheight=16\n[^\[]*line1=After\nlines=1\n$", Status());
+        }
+
+        [Fact]
         public void SendScreenInfo_LoadsTheParameters()
         {
             Assert.True(client.SendScreenInfo(Led, out message), message);
