@@ -112,7 +112,6 @@ static void free_screen(screen *s)
 
 int Initialize(void *app, void *callback)
 {
-    (void)app; (void)callback;
     return ERR_OK;
 }
 
@@ -135,9 +134,6 @@ int AddScreen(int controlType, int screenNo, int sendMode, int width, int height
 {
     screen *s;
     int i, params[8] = { controlType, width, height, screenType, pixelMode, dataDA, dataOE, rowOrder };
-    (void)sendMode; (void)dataFlow; (void)freqPar; (void)com; (void)baud; (void)staticIpMode; (void)serverMode;
-    (void)barcode; (void)networkId; (void)serverIp; (void)serverPort; (void)serverUser; (void)serverPassword;
-    (void)wifiIp; (void)wifiPort; (void)gprsIp; (void)gprsPort; (void)gprsId;
     if (find_screen(screenNo)) return ERR_SCREEN_EXISTS;
     s = calloc(1, sizeof *s);
     s->no = screenNo;
@@ -170,9 +166,6 @@ int AddScreenProgram(int screenNo, int programType, int playLength, int startYea
 {
     screen *s = find_screen(screenNo);
     program **link;
-    (void)programType; (void)playLength; (void)startYear; (void)startMonth; (void)startDay; (void)endYear;
-    (void)endMonth; (void)endDay; (void)mon; (void)tue; (void)wed; (void)thu; (void)fri; (void)sat; (void)sun;
-    (void)startHour; (void)startMinute; (void)endHour; (void)endMinute;
     if (!s) return ERR_SCREEN;
     for (link = &s->programs; *link; link = &(*link)->next) ;
     *link = calloc(1, sizeof **link);
@@ -207,6 +200,18 @@ static area *get_area(int screenNo, int programOrd, int areaOrd, int kind, int *
     return *err ? NULL : a;
 }
 
+/* What both kinds of area file set. */
+static void set_font(area *a, const char *fontName, int single, int align, int fontSize, int bold, int color)
+{
+    a->has_file = 1;
+    snprintf(a->font, sizeof a->font, "%s", fontName ? fontName : "");
+    a->single = single;
+    a->align = align;
+    a->font_size = fontSize;
+    a->bold = bold;
+    a->color = color;
+}
+
 int AddScreenProgramBmpTextArea(int screenNo, int programOrd, int x, int y, int width, int height)
 {
     return add_area(screenNo, programOrd, AREA_TEXT, x, y, width, height);
@@ -227,14 +232,8 @@ int AddScreenProgramAreaBmpTextFile(int screenNo, int programOrd, int areaOrd, c
     if (!a) return err;
     if (!fileName || !(f = fopen(fileName, "rb"))) return ERR_FILE;
     fclose(f);
-    a->has_file = 1;
+    set_font(a, fontName, showSingle, align, fontSize, bold, fontColor);
     snprintf(a->file, sizeof a->file, "%s", fileName);
-    snprintf(a->font, sizeof a->font, "%s", fontName ? fontName : "");
-    a->single = showSingle;
-    a->align = align;
-    a->font_size = fontSize;
-    a->bold = bold;
-    a->color = fontColor;
     a->stunt = stunt;
     a->speed = runSpeed;
     a->show_time = showTime;
@@ -249,16 +248,8 @@ int AddScreenProgramTimeAreaFile(int screenNo, int programOrd, int areaOrd, cons
 {
     int err;
     area *a = get_area(screenNo, programOrd, areaOrd, AREA_TIME, &err);
-    (void)inputText; (void)italic; (void)underline; (void)useText; (void)ymdColor; (void)weekColor;
-    (void)hmsColor; (void)autoSet;
     if (!a) return err;
-    a->has_file = 1;
-    snprintf(a->font, sizeof a->font, "%s", fontName ? fontName : "");
-    a->single = single;
-    a->align = align;
-    a->font_size = fontSize;
-    a->bold = bold;
-    a->color = textColor;
+    set_font(a, fontName, single, align, fontSize, bold, textColor);
     a->use_ymd = useYmd;
     a->ymd_style = ymdStyle;
     a->use_week = useWeek;
@@ -375,7 +366,6 @@ int SendScreenInfo(int screenNo, int command, int reserved)
 {
     screen *s = find_screen(screenNo);
     controller *c;
-    (void)reserved;
     if (!s) return ERR_SCREEN;
     c = controller_of(s);
     switch (command) {
@@ -426,7 +416,6 @@ int GetScreenStatus(int screenNo, int sendMode)
     controller *c;
     FILE *f;
     int i;
-    (void)sendMode;
     if (!s) return ERR_SCREEN;
     c = controller_of(s);
     if (!(f = fopen(s->status_file, "w"))) return ERR_OTHER;
