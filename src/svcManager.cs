@@ -50,6 +50,10 @@ namespace LEDEngine
                 catch (Exception e)
                 {
                     NTrace.LogError(e);
+                    // A host that did not open is not kept, so a later Start tries again; the caller learns of the failure.
+                    if (SvcManager.SvcServer != null) SvcManager.SvcServer.Abort();
+                    SvcManager.SvcServer = null;
+                    throw;
                 }
             }
         }

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 namespace LEDEngine.Tests
@@ -66,6 +68,30 @@ namespace LEDEngine.Tests
                 }
             }
             Assert.Matches(@"started\.[\s\S]*is stopping\.\.\.[\s\S]*stopped\.", LogSince(offset));
+        }
+
+        [Fact]
+        public void Start_FailsWhileThePortIsTaken_AndTriesAgainOnceItIsFree()
+        {
+            var taken = new TcpListener(IPAddress.Loopback, 30091);
+            taken.Start();
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => SvcManager.Start());
+            }
+            finally
+            {
+                taken.Stop();
+            }
+            SvcManager.Start();
+            try
+            {
+                Assert.NotNull(Host.Client("localhost").ServerTime());
+            }
+            finally
+            {
+                SvcManager.Stop();
+            }
         }
     }
 }
