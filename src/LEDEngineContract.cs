@@ -51,6 +51,9 @@ namespace LEDEngine
                 message = "parameter is null";
                 return false;
             }
+            // Collects every temp file written here. The finally below deletes them, after sending, on an
+            // early return and on an exception alike.
+            List<string> contentpaths = new List<string>();//需要删除的文件
             try
             {
                 NTrace.LogAppMessage("Server", "ledXml:{0}", ledXml);
@@ -86,9 +89,6 @@ namespace LEDEngine
                 // The area index must match the order in which areas were added. It advances as
                 // each area is added, so an element of an unknown type, which adds none, takes none.
                 int areano = -1;
-                // Collects every temp file written here. They are deleted only on the normal path
-                // after sending; an early return or an exception leaves them on disk.
-                List<string> contentpaths = new List<string>();//需要删除的文件
                 #region 添加节目区域
                 //添加节目区域
                 foreach (var e in ed.Elements)
@@ -118,6 +118,7 @@ namespace LEDEngine
                     //保存内容到文本文件
                     var contentpath = FileHelper.GetTempFile();
                     var contentextpath = contentpath + ".txt";
+                    contentpaths.Add(contentpath);
                     // Written as UTF-16 with a byte order mark, so non-ASCII text such as Chinese
                     // fonts and content survives. A file is written even for datetime and picture
                     // elements, which never read it.
@@ -269,13 +270,14 @@ namespace LEDEngine
                         //获取客户端上传文件流保存至临时目录中
                         var BmpFilePath = "";
                         // Matches by file name without regard to case. If several uploads match,
-                        // each one is saved and the last saved path wins, while the earlier files
-                        // stay on disk.
+                        // each one is saved and the last saved path wins; all of them are deleted
+                        // at the end.
                         foreach (var fileContent in contents)
                         {
                             if (!fileContent.IsEmpty && fileContent.Src.ToLower() == src.ToLower())
                             {
                                 BmpFilePath = fileContent.SaveAsPath();//保存文件
+                                contentpaths.Add(BmpFilePath);
                             }
                         }
                         // If no upload matches, or the save produced no file, the area stays empty.
@@ -283,7 +285,6 @@ namespace LEDEngine
                         {
                             continue;//文件不存在时，跳过添加节目内容
                         }
-                        contentpaths.Add(BmpFilePath);
 
                         NTrace.LogAppMessage("Server", "BmpFilePath:{0}", BmpFilePath);
                         errorno = LED_Yangbang.AddScreenProgramAreaBmpTextFile(_ScreenNo, _ProgramNo, areano, BmpFilePath,
@@ -300,12 +301,7 @@ namespace LEDEngine
                 //在开机屏下载节目
                 errorno = LED_Yangbang.SendScreenInfo(_ScreenNo, 41456, 0);
                 NTrace.LogAppMessage("Server", "SendScreenInfo:{0}", LED_Yangbang.GetErrorMessage(errorno));
-                //删除临时文件
                 LED_Yangbang.DeleteScreen(_ScreenNo);
-                foreach (var item in contentpaths)
-                {
-                    FileHelper.TryDeleteFile(item);
-                }
                 if (errorno != 0)
                 {
                     message = LED_Yangbang.GetErrorMessage(errorno);
@@ -317,6 +313,14 @@ namespace LEDEngine
                 message = ex.Message;
                 NTrace.LogAppError("Server", ex.Message);
                 return false;
+            }
+            finally
+            {
+                //删除临时文件
+                foreach (var item in contentpaths)
+                {
+                    FileHelper.TryDeleteFile(item);
+                }
             }
             // Equivalent to returning errorno == 0. Every failure path above has already returned
             // false.

@@ -71,11 +71,13 @@ namespace LEDEngine
             //临时文件
             string file_raw = FileHelper.GetTempFile();
             // Appends the extension to the temp name, producing a second file next to the one
-            // GetTempFile returned. The caller owns the new file and must delete it.
+            // GetTempFile returned, which is then deleted. The caller owns the new file and must
+            // delete it.
             string file_new = file_raw + ext;
 
             //正式文件内容
             File.WriteAllBytes(file_new, Content);
+            FileHelper.TryDeleteFile(file_raw);
 
             return file_new;
         }
