@@ -577,11 +577,11 @@ namespace LEDEngine
                 {
                     // 255 is the value used for any field that is not parsed. A parse failure is
                     // swallowed, so the remaining fields keep 255 and the timer is still set.
-                    int fy1 = 255, fm1 = 255, fd1 = 255, fh1 = 255, fmm1 = 255, fs1 = 255;
-                    int fy2 = 255, fm2 = 255, fd2 = 255, fh2 = 255, fmm2 = 255, fs2 = 255;
+                    int onHour1 = 255, onMinute1 = 255, offHour1 = 255, offMinute1 = 255, onHour2 = 255, onMinute2 = 255;
+                    int offHour2 = 255, offMinute2 = 255, onHour3 = 255, onMinute3 = 255, offHour3 = 255, offMinute3 = 255;
                     // Expected format: three fields split by '|', each holding "a:b-c:d" pairs,
                     // plus a trailing enable flag. The twelve numbers are read left to right into
-                    // fy1 through fs2.
+                    // onHour1 through offMinute3.
                     var values = timerPower.Split('|');
                     if (values.Length < 1 || string.IsNullOrEmpty(values[values.Length - 1]) || values[values.Length - 1].ToLower() == "false")
                     {
@@ -591,24 +591,24 @@ namespace LEDEngine
                     {
                         try
                         {
-                            fy1 = Convert.ToInt32(values[0].Split('-')[0].Split(':')[0]);
-                            fm1 = Convert.ToInt32(values[0].Split('-')[0].Split(':')[1]);
-                            fd1 = Convert.ToInt32(values[0].Split('-')[1].Split(':')[0]);
-                            fh1 = Convert.ToInt32(values[0].Split('-')[1].Split(':')[1]);
-                            fmm1 = Convert.ToInt32(values[1].Split('-')[0].Split(':')[0]);
-                            fs1 = Convert.ToInt32(values[1].Split('-')[0].Split(':')[1]);
-                            fy2 = Convert.ToInt32(values[1].Split('-')[1].Split(':')[0]);
-                            fm2 = Convert.ToInt32(values[1].Split('-')[1].Split(':')[1]);
-                            fd2 = Convert.ToInt32(values[2].Split('-')[0].Split(':')[0]);
-                            fh2 = Convert.ToInt32(values[2].Split('-')[0].Split(':')[1]);
-                            fmm2 = Convert.ToInt32(values[2].Split('-')[1].Split(':')[0]);
-                            fs2 = Convert.ToInt32(values[2].Split('-')[1].Split(':')[1]);
+                            onHour1 = Convert.ToInt32(values[0].Split('-')[0].Split(':')[0]);
+                            onMinute1 = Convert.ToInt32(values[0].Split('-')[0].Split(':')[1]);
+                            offHour1 = Convert.ToInt32(values[0].Split('-')[1].Split(':')[0]);
+                            offMinute1 = Convert.ToInt32(values[0].Split('-')[1].Split(':')[1]);
+                            onHour2 = Convert.ToInt32(values[1].Split('-')[0].Split(':')[0]);
+                            onMinute2 = Convert.ToInt32(values[1].Split('-')[0].Split(':')[1]);
+                            offHour2 = Convert.ToInt32(values[1].Split('-')[1].Split(':')[0]);
+                            offMinute2 = Convert.ToInt32(values[1].Split('-')[1].Split(':')[1]);
+                            onHour3 = Convert.ToInt32(values[2].Split('-')[0].Split(':')[0]);
+                            onMinute3 = Convert.ToInt32(values[2].Split('-')[0].Split(':')[1]);
+                            offHour3 = Convert.ToInt32(values[2].Split('-')[1].Split(':')[0]);
+                            offMinute3 = Convert.ToInt32(values[2].Split('-')[1].Split(':')[1]);
                         }
                         catch { }
                     }
                     errorno = LED_Yangbang.SetScreenTimerPowerONOFF(_ScreenNo,
-                        fy1, fm1, fd1, fh1, fmm1, fs1,
-                        fy2, fm2, fd2, fh2, fmm2, fs2);
+                        onHour1, onMinute1, offHour1, offMinute1, onHour2, onMinute2,
+                        offHour2, offMinute2, onHour3, onMinute3, offHour3, offMinute3);
                 }
                 // On the cancel path errorno is still 0 from AddScreen, so this check only catches
                 // a failure of SetScreenTimerPowerONOFF.
