@@ -166,11 +166,11 @@ namespace LEDEngine
                     {
                         // A single-line area passes 1 and a multi-line area passes 0 as the
                         // line-switch argument.
-                        var swichLine = 1;
+                        var switchLine = 1;
                         if (type == "multitext")
                         {
                             content = content.Replace("<br/>", Environment.NewLine).Replace("</br>", Environment.NewLine);
-                            swichLine = 0;
+                            switchLine = 0;
                         }
                         //添加bmp文本区域
                         errorno = LED_Yangbang.AddScreenProgramBmpTextArea(_ScreenNo, _ProgramNo, left, top, width, height);
@@ -183,7 +183,7 @@ namespace LEDEngine
                         areano++;
                         //添加bmp节目区域的txt文本
                         errorno = LED_Yangbang.AddScreenProgramAreaBmpTextFile(_ScreenNo, _ProgramNo, areano, contentextpath,
-                             swichLine, 0,
+                             switchLine, 0,
                              font_name, font_size,
                              bold ? 1 : 0,
                              forecolor,

@@ -103,8 +103,8 @@ namespace LEDEngine
 			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.Name = "WindowsApplication";
 			this.Text = "LEDEngine";
-			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.WidnowsApplication_FormClosing);
-			this.Load += new System.EventHandler(this.WidnowsApplication_Load);
+			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.WindowsApplication_FormClosing);
+			this.Load += new System.EventHandler(this.WindowsApplication_Load);
 			this.ClientSizeChanged += new System.EventHandler(this.WindowsApplication_ClientSizeChanged);
 			this.contextMenuStrip.ResumeLayout(false);
 			this.ResumeLayout(false);
@@ -113,7 +113,7 @@ namespace LEDEngine
 
         private FormWindowState tmpFormState;
         private bool tmpNotifyExit;
-        private void WidnowsApplication_Load(object sender, System.EventArgs e)
+        private void WindowsApplication_Load(object sender, System.EventArgs e)
         {
             try
             {
@@ -133,7 +133,7 @@ namespace LEDEngine
                 MessageBox.Show(ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
-        private void WidnowsApplication_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
+        private void WindowsApplication_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
             try
             {
