@@ -51,7 +51,7 @@ namespace LEDEngine
                     {
                         // Any failure falls back to the local machine: a missing file, a load
                         // error or a missing parent folder.
-                        pStoreEngine = $"net.tcp://{"localhost"}:30091/LEDEngine";
+                        pStoreEngine = "net.tcp://localhost:30091/LEDEngine";
                     }
                 }
                 return pStoreEngine;

@@ -128,7 +128,7 @@ namespace LEDEngine
                     // Colour values are 0x0000FF, 0x00FF00 and 0x00FFFF, so the red channel sits
                     // in the low byte. Any unknown or missing name falls back to red.
                     var forecolor = 255;
-                    switch ((e["forecolor"] as string ?? "").ToLower())
+                    switch ((e["forecolor"] ?? "").ToLower())
                     {
                         case "red":
                             forecolor = 255;
@@ -146,7 +146,7 @@ namespace LEDEngine
                     // Unknown or missing move directions fall back to 2, the same value as
                     // "showdirect".
                     var showType = 2;
-                    switch ((e["movedirection"] as string ?? "").ToLower())
+                    switch ((e["movedirection"] ?? "").ToLower())
                     {
                         case "showdirect":
                             showType = 2;
@@ -204,7 +204,7 @@ namespace LEDEngine
                         // Exactly one of the three flags is set for each known format. An unknown
                         // format keeps showChoose 1 with only the first flag set.
                         bool showT = true, showC = false, showE = false;
-                        switch ((e["format"] as string ?? "").ToLower())
+                        switch ((e["format"] ?? "").ToLower())
                         {
                             case "yyyy-mm-dd":
                                 showChoose = 8;

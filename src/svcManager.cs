@@ -23,8 +23,8 @@ namespace LEDEngine
                     SvcManager.SvcServer.Description.Name = "LEDEngine";
                     System.ServiceModel.NetTcpBinding tcpBinding = new System.ServiceModel.NetTcpBinding();
                     tcpBinding.Security.Mode = System.ServiceModel.SecurityMode.None;
-                    tcpBinding.MaxBufferPoolSize = 2147483647;
-                    tcpBinding.MaxReceivedMessageSize = 2147483647;
+                    tcpBinding.MaxBufferPoolSize = int.MaxValue;
+                    tcpBinding.MaxReceivedMessageSize = int.MaxValue;
                     tcpBinding.ReaderQuotas.MaxArrayLength = int.MaxValue;
                     tcpBinding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
                     tcpBinding.ReaderQuotas.MaxDepth = int.MaxValue;
